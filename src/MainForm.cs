@@ -46,6 +46,9 @@ public partial class MainForm : Form
     {
         InitializeComponent();
 
+        // 新規・更新情報を表示するグリッドビューの初期化
+        dataGridViewInit();
+
         // 画面の作業スペースに合わせてフォームサイズを調整
         (int, int) r = AdjustFormSize(Height, Width);
 
@@ -108,7 +111,6 @@ public partial class MainForm : Form
             labelTitle.Visible = true;
             buttonDebug.Visible = false;
             buttonAllCollect.Visible = false;
-            colorButtonGroup.Visible = false;
             labelTime.Visible = false;
             label3.Visible = false;
             label2.Visible = false;
@@ -185,7 +187,7 @@ public partial class MainForm : Form
                         }
 
                         // 脆弱性情報IDのリストから新規、更新、なしの切り分けを取得
-                        var s2 = formRetrieve.GetNewUpdateStateVul(o["group_name"].ToString(), l);
+                        (int result, string message, string functionCode, List<string> updatekind) s2 = formRetrieve.GetNewUpdateStateVul(o["group_name"].ToString(), l);
 
                         // 取得結果cntがなければまたは0件の場合脆弱性情報IDのリストをカウントだけする
                         if (!s2.result.Equals(0) || s2.updatekind.Count < 1)
@@ -281,7 +283,7 @@ public partial class MainForm : Form
             }
 
             // JVN iPediaから取得したデータの新規・更新の切り分けを取得
-            var s = formRetrieve.GetNewUpdateStateAlert(l);
+            (int result, string message, string functionCode, List<string> updatekind) s = formRetrieve.GetNewUpdateStateAlert(l);
 
             // 取得結果resultがエラー又はupdatekindが0件の場合idのリストのカウントのみ行う。
             if (!s.result.Equals(0) || s.updatekind.Count < 1)
@@ -687,7 +689,7 @@ public partial class MainForm : Form
     {
         try
         {
-            var rs = formRetrieve.StartUpRetrieveAndReretrieve();
+            (int code, string message, string errorMessageHead) rs = formRetrieve.StartUpRetrieveAndReretrieve();
 
             // 返り値が0以外の場合はエラー処理か再起動かを確認する。
             if (!rs.code.Equals(0))
@@ -765,7 +767,7 @@ public partial class MainForm : Form
     {
         try
         {
-            var rs = formRetrieve.RetrieveNotification();
+            (int code, string message, string errorMessageHead, string infomation) rs = formRetrieve.RetrieveNotification();
 
             // 返り値が0以外の場合はエラー処理か再起動かを確認する。
             if (!rs.code.Equals(0))

@@ -235,7 +235,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="tableName">テーブル名</param>
         /// <returns>テーブル</returns>
-        public (int, string, DataTable) getTable(string tableName)
+        public (int result, string message, DataTable table) getTable(string tableName)
         {
             switch (tableName)
             {
@@ -279,7 +279,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="groupName">グループ名</param>
         /// <returns>vul</returns>
-        public (int, string, DataTable) getVul(string groupName)
+        public (int result, string message, DataTable table) getVul(string groupName)
         {
             DataTable dt = new DataTable();
             // Copy followed by Clear keeps the schema with no rows, so an empty group still
@@ -952,7 +952,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="jvn_ipedia_product">JVN iPedia製品テーブル</param>
         /// <returns></returns>
-        public (int, string) setProductListDB(DataTable jvn_ipedia_product)
+        public (int returnValue, string exceptionMessage) setProductListDB(DataTable jvn_ipedia_product)
         {
             string NotifyMessage;
 
@@ -1092,7 +1092,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="alert">アラートDB待機テーブル</param>
         /// <returns>エラー判定とメッセージ</returns>
-        public (int, string) setAlertDB(DataTable alert)
+        public (int returnValue, string exceptionMessage) setAlertDB(DataTable alert)
         {
             foreach (DataRow row in alert.Rows)
             {
@@ -1138,7 +1138,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="vul">脆弱性DB待機テーブル</param>
         /// <returns>エラー判定とメッセージ</returns>
-        public (int, string) setVulDB(DataTable vul)
+        public (int returnValue, string exceptionMessage) setVulDB(DataTable vul)
         {
             foreach (DataRow row in vul.Rows)
             {
@@ -1202,7 +1202,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="vul_belongs_to_vul_group">脆弱性DB待機テーブル</param>
         /// <returns>エラー判定とメッセージ</returns>
-        public (int, string) setVulBelongsVulGroupDB(DataTable vul_belongs_to_vul_group)
+        public (int returnValue, string exceptionMessage) setVulBelongsVulGroupDB(DataTable vul_belongs_to_vul_group)
         {
             foreach (DataRow row in vul_belongs_to_vul_group.Rows)
             {
@@ -1226,7 +1226,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="retrieved_time">受信時刻</param>
         /// <returns></returns>
-        public (int, string) setRetrievedTimeDB(DataTable retrieved_time)
+        public (int returnValue, string exceptionMessage) setRetrievedTimeDB(DataTable retrieved_time)
         {
             dtretrieved_time = retrieved_time.Copy();
             ExecuteSQL("DELETE FROM retrieved_time;");
@@ -1245,7 +1245,7 @@ namespace mjcheck4
         /// </summary>
         /// <param name="groupName">グループ名</param>
         /// <returns>エラー判定とメッセージ</returns>
-        public (int, string) setExistingVulGroup(string groupName)
+        public (int returnValue, string exceptionMessage) setExistingVulGroup(string groupName)
         {
             // 脆弱性グループの新規フラグを0に設定
             dtvul_group.AsEnumerable().
@@ -1269,7 +1269,7 @@ namespace mjcheck4
         /// <param name="vul_group">グループ設定テーブル</param>
         /// <param name="cpe">リスト型CPE</param>
         /// <returns>エラー判定とメッセージ</returns>
-        public (int, string) setVulGroup(DataTable vul_group, List<string> cpe)
+        public (int returnValue, string exceptionMessage) setVulGroup(DataTable vul_group, List<string> cpe)
         {
             // グループの存在を判定
             if (dtvul_group.AsEnumerable().Any(r => r["group_name"].ToString() == vul_group.Rows[0]["group_name"].ToString()))

@@ -1,0 +1,18 @@
+CREATE TABLE vul(vulinfo_id TEXT, link TEXT, title TEXT, description TEXT, affected TEXT, impact TEXT, solution TEXT, vendor TEXT, cwe TEXT, cve TEXT, reference TEXT, update_history TEXT, cvss TEXT, date_first_published TEXT, date_last_updated TEXT, date_public TEXT, datetime_first_published TEXT, datetime_last_updated TEXT, datetime_public TEXT, cvssv3_baseseverity TEXT, cvssv3_baseseverity_ja TEXT, cvssv3_vector TEXT, cvssv3_basescore TEXT, cvssv2_baseseverity TEXT, cvssv2_baseseverity_ja TEXT, cvssv2_vector TEXT, cvssv2_basescore TEXT);
+CREATE TABLE alert(alert_id TEXT, title TEXT, level TEXT, item TEXT, date_first_published TEXT, date_last_updated TEXT, datetime_first_published TEXT, datetime_last_updated TEXT);
+CREATE TABLE vul_group(group_name TEXT, start_datetime TEXT, uuid TEXT, new INTEGER);
+CREATE TABLE jvn_ipedia_product(cpe TEXT, vendor_name TEXT, product_name TEXT);
+CREATE TABLE product(cpe TEXT, vendor_name TEXT, product_name TEXT, jvn_ipedia_registered TEXT);
+CREATE TABLE mail_address(mail_address TEXT);
+CREATE TABLE mail_group(mail_group_name TEXT);
+CREATE TABLE vul_belongs_to_vul_group(vulinfo_id TEXT, group_name TEXT);
+CREATE TABLE product_belongs_to_vul_group(cpe TEXT, group_name TEXT);
+CREATE TABLE mail_address_belongs_to_mail_group(mail_address TEXT, mail_group_name TEXT);
+CREATE TABLE retrieved_time(name TEXT, last_time TEXT, time_before_last TEXT);
+INSERT INTO retrieved_time VALUES('DEFAULT', NULL, NULL);
+CREATE TABLE filter_vul(group_name TEXT, title TEXT, description TEXT, affected TEXT, date_first_published TEXT, date_last_updated TEXT, date_public TEXT, date_first_published_end TEXT, date_last_updated_end TEXT, date_public_end TEXT, new_update_new TEXT, new_update_update TEXT, new_update_other TEXT, cvssv3_baseseverity_critical TEXT, cvssv3_baseseverity_high TEXT, cvssv3_baseseverity_medium TEXT, cvssv3_baseseverity_low TEXT, cvssv3_baseseverity_none TEXT, cvssv3_baseseverity_yet TEXT, mail_group_name TEXT);
+CREATE TABLE filter_alert(name TEXT, new_update_new TEXT, new_update_update TEXT, new_update_other TEXT, level_critical TEXT, level_low TEXT, level_info TEXT, date_last_updated TEXT, date_last_updated_end TEXT, mail_group_name TEXT);
+INSERT INTO filter_alert(name) VALUES('DEFAULT');
+CREATE TABLE filter_alert_product(cpe TEXT, product_name TEXT, filter_enabled TEXT);
+CREATE TABLE proxy(name TEXT, proxy_enabled INTEGER, address TEXT, port INTEGER, auth_enabled INTEGER, user TEXT, password TEXT);
+INSERT INTO proxy VALUES('DEFAULT', 0, '', NULL, 0, '', '');

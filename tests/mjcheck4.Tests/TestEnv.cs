@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using mjcheck4;
+
+namespace mjcheck4.Tests
+{
+    /// <summary>
+    /// Each test works in a fresh working folder holding a JVNinfo.db made from src/JVNinfo.sql,
+    /// with the MyJVN stand-in of stubs/ running in this process on 127.0.0.1.
+    /// </summary>
+    public static class TestEnv
+    {
+        private static MyJvnStub.Server stub;
+
+        public static MyJvnStub.Server Stub
+        {
+            get
+            {
+                if (stub == null)
+                {
+                    TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+                    free.Start();
+                    int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                    free.Stop();
+                    stub = new MyJvnStub.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "myjvn.xml"));
+                    stub.Start();
+                    Environment.SetEnvironmentVariable(RetrieveInfo.JvnUrlSetting, $"http://127.0.0.1:{port}");
+                }
+                return stub;
+            }
+        }
+
+        /// <summary>Makes a fresh working folder with a new database and makes it current.</summary>
+        public static string NewWorkFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "mjcheck4-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (SQLiteConnection cn = new SQLiteConnection("Data Source = " + Path.Combine(folder, "JVNinfo.db")))
+            {
+                cn.Open();
+                using (SQLiteCommand cmd = cn.CreateCommand())
+                {
+                    cmd.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JVNinfo.sql"));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            Environment.CurrentDirectory = folder;
+            return folder;
+        }
+
+        /// <summary>The program as it starts, in a fresh working folder, pointed at the stand-in.</summary>
+        public static MainForm NewMainForm()
+        {
+            _ = Stub;
+            NewWorkFolder();
+            MainForm form = new MainForm();
+            MainForm.MainFormInstance = form;
+            return form;
+        }
+
+        public static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+
+        public static void Click(object form, string button) => Field<Button>(form, button).PerformClick();
+
+        public static object Call(object owner, string method, params object[] args) =>
+            owner.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(owner, args);
+    }
+
+    /// <summary>
+    /// Answers every message box that opens while it lives, on whatever thread it opened, and
+    /// records their captions in order.
+    /// </summary>
+    public sealed class Dialogs : IDisposable
+    {
+        private readonly Timer timer = new Timer { Interval = 50 };
+        public readonly List<string> Captions = new List<string>();
+        public DialogResult Answer = DialogResult.OK;
+
+        public Dialogs()
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible && f.Tag == null).ToList())
+                {
+                    box.Tag = "answered";
+                    lock (Captions)
+                    {
+                        Captions.Add(box.Text);
+                    }
+                    DialogResult answer = Answer;
+                    box.BeginInvoke(new Action(() => box.DialogResult = answer));
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose() => timer.Dispose();
+    }
+}

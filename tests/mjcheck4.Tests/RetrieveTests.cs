@@ -41,6 +41,7 @@ namespace mjcheck4.Tests
         {
             XNamespace v = "http://jvn.jp/vuldef/";
             using (MainForm form = TestEnv.NewMainForm())
+            using (Dialogs dialogs = new Dialogs())
             {
                 form.getFormRetrieve().GroupStoreRetrieve(Group(form, "mail", new DateTime(2024, 1, 1)), new List<string> { "cpe:/a:sample:mail" });
                 // The first run is moved two days back, then the service changes in between.
@@ -78,6 +79,9 @@ namespace mjcheck4.Tests
 
                 List<string> ids = new List<string> { "JVNDB-2024-000123", "JVNDB-2026-009999", "JVNDB-2021-012345" };
                 Assert.Equal(new[] { "更新", "新規", "" }, form.getFormRetrieve().GetNewUpdateStateVul("mail", ids).newUpdateStates);
+                // The product list fetched on the second run registers the group's product.
+                Assert.True(dialogs.WaitFor("通知"));
+                Assert.Equal("O", form.getClassData().getProduct("mail").Item3.Rows[0]["jvn_ipedia_registered"]);
             }
         }
 

@@ -101,6 +101,25 @@ namespace mjcheck4.Tests
             timer.Start();
         }
 
+        /// <summary>Lets the message loop run until a box with this caption has been answered.</summary>
+        public bool WaitFor(string caption)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                lock (Captions)
+                {
+                    if (Captions.Contains(caption))
+                    {
+                        return true;
+                    }
+                }
+                System.Threading.Thread.Sleep(20);
+            }
+            return false;
+        }
+
         public void Dispose() => timer.Dispose();
     }
 }

@@ -270,8 +270,7 @@ namespace mjcheck4
         //閉じるボタン押下時処理
         private void colorButtonBack_Click(object sender, EventArgs e)
         {
-            DialogResult = DialogResult.Cancel;
-            Hide();
+            Close();
         }
 
         //画面表示時処理
@@ -280,6 +279,19 @@ namespace mjcheck4
             if (Visible)
             {
                 proxyDBGet();
+            }
+        }
+
+        /// <summary>
+        /// Mono re-enables the forms a modal dialog disabled only when the dialog closes. This
+        /// dialog is also ended by hiding it (FormGroupName does), so hiding counts as closing.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!Visible && Modal)
+            {
+                OnFormClosed(new FormClosedEventArgs(CloseReason.None));
             }
         }
 

@@ -42,6 +42,12 @@ namespace mjcheck4
             }
         }
 
+        //閉じるボタン押下時処理
+        private void colorButtonBack_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -107,7 +113,6 @@ namespace mjcheck4
             // 
             this.colorButtonBack.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(192)))), ((int)(((byte)(192)))));
             this.colorButtonBack.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.colorButtonBack.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.colorButtonBack.Font = new System.Drawing.Font("Meiryo UI", 11.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
             this.colorButtonBack.Location = new System.Drawing.Point(664, 450);
             this.colorButtonBack.Name = "colorButtonBack";
@@ -115,12 +120,12 @@ namespace mjcheck4
             this.colorButtonBack.TabIndex = 3;
             this.colorButtonBack.Text = "閉じる";
             this.colorButtonBack.UseVisualStyleBackColor = false;
+            this.colorButtonBack.Click += new System.EventHandler(this.colorButtonBack_Click);
             // 
             // FormDebug
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.colorButtonBack;
             this.ClientSize = new System.Drawing.Size(772, 498);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.textBoxSQL);

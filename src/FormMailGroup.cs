@@ -108,6 +108,19 @@ namespace mjcheck4
             richTextBoxMail.Focus();
         }
 
+        /// <summary>
+        /// Mono re-enables the forms a modal dialog disabled only when the dialog closes. This
+        /// dialog is ended by hiding it, so hiding counts as closing.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!Visible && Modal)
+            {
+                OnFormClosed(new FormClosedEventArgs(CloseReason.None));
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

@@ -122,4 +122,44 @@ namespace mjcheck4.Tests
 
         public void Dispose() => timer.Dispose();
     }
+
+    /// <summary>
+    /// Runs an action once, inside whatever message loop is running, as soon as a form is shown:
+    /// the way to work in a dialog that the program opens with ShowDialog.
+    /// </summary>
+    public sealed class WhenShown : IDisposable
+    {
+        private readonly Timer timer = new Timer { Interval = 50 };
+        public Exception Error;
+        public bool Done;
+
+        public WhenShown(Form form, Action action)
+        {
+            timer.Tick += (s, e) =>
+            {
+                if (!Done && form.Visible)
+                {
+                    Done = true;
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception ex)
+                    {
+                        Error = ex;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+            if (Error != null)
+            {
+                throw new Exception("in the dialog", Error);
+            }
+        }
+    }
 }

@@ -652,7 +652,7 @@ namespace mjcheck4
                             List<string> vulinfoIdsNew = new List<string>();
                             // Inclusive lower bound, because nothing before the group's own start
                             // was ever shown for this group.
-                            DataRow[] rowsNew = vulTableSelected.Select($"#{startTime}# <= datetime_first_published and datetime_first_published<=#{endTime}#");
+                            DataRow[] rowsNew = vulTableSelected.Select($"#{startTime}# <= CONVERT(datetime_first_published, 'System.DateTime') and CONVERT(datetime_first_published, 'System.DateTime')<=#{endTime}#");
                             if (rowsNew.Count() > 0)
                             {
                                 DataTable vulTableSelectedNew = rowsNew.CopyToDataTable();
@@ -664,7 +664,7 @@ namespace mjcheck4
                             var vulTableCandidatesUpd = queryVul.CopyToDataTable();
 
 
-                            DataRow[] rowsUpd = vulTableCandidatesUpd.Select($"#{startTime}# <= datetime_last_updated and datetime_last_updated<=#{endTime}#");
+                            DataRow[] rowsUpd = vulTableCandidatesUpd.Select($"#{startTime}# <= CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endTime}#");
                             if (rowsUpd.Count() > 0)
                             {
                                 DataTable vulTableSelectedUpd = rowsUpd.CopyToDataTable();
@@ -703,7 +703,7 @@ namespace mjcheck4
                             // Exclusive lower bound, so an entry at the previous boundary is not
                             // labelled twice. With runs at 10:00 and 12:00, an entry published at
                             // 10:00 counts only for the earlier run, and one at 10:01 is 新規 here.
-                            DataRow[] rowsNew = vulTableSelected.Select($"#{startTime}# < datetime_first_published and datetime_first_published<=#{endTime}#");
+                            DataRow[] rowsNew = vulTableSelected.Select($"#{startTime}# < CONVERT(datetime_first_published, 'System.DateTime') and CONVERT(datetime_first_published, 'System.DateTime')<=#{endTime}#");
                             if (rowsNew.Count() > 0)
                             {
                                 DataTable vulTableSelectedNew = rowsNew.CopyToDataTable();
@@ -715,7 +715,7 @@ namespace mjcheck4
 
                             var vulTableCandidatesUpd = queryVul.CopyToDataTable();
 
-                            DataRow[] rowsUpd = vulTableCandidatesUpd.Select($"#{startTime}# < datetime_last_updated and datetime_last_updated<=#{endTime}#");
+                            DataRow[] rowsUpd = vulTableCandidatesUpd.Select($"#{startTime}# < CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endTime}#");
                             if (rowsUpd.Count() > 0)
                             {
                                 DataTable vulTableSelectedUpd = rowsUpd.CopyToDataTable();
@@ -794,7 +794,7 @@ namespace mjcheck4
                         startTime = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Local);
 
                         List<string> alertIdsNew = new List<string>();
-                        DataRow[] rowsNew = alertTableSelected.Select($"#{startTime}# <= datetime_first_published and datetime_first_published<=#{endTime}#");
+                        DataRow[] rowsNew = alertTableSelected.Select($"#{startTime}# <= CONVERT(datetime_first_published, 'System.DateTime') and CONVERT(datetime_first_published, 'System.DateTime')<=#{endTime}#");
                         if (rowsNew.Count() > 0)
                         {
                             DataTable alertTableSelectedNew = rowsNew.CopyToDataTable();
@@ -806,7 +806,7 @@ namespace mjcheck4
                         var alertTableCandidatesUpd = queryAlert.CopyToDataTable();
 
 
-                        DataRow[] rowsUpd = alertTableCandidatesUpd.Select($"#{startTime}# <= datetime_last_updated and datetime_last_updated<=#{endTime}#");
+                        DataRow[] rowsUpd = alertTableCandidatesUpd.Select($"#{startTime}# <= CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endTime}#");
                         if (rowsUpd.Count() > 0)
                         {
                             DataTable alertTableSelectedUpd = rowsUpd.CopyToDataTable();
@@ -833,7 +833,7 @@ namespace mjcheck4
                     else
                     {
                         List<string> alertIdsNew = new List<string>();
-                        DataRow[] rowsNew = alertTableSelected.Select($"#{startTime}# < datetime_first_published and datetime_first_published<=#{endTime}#");
+                        DataRow[] rowsNew = alertTableSelected.Select($"#{startTime}# < CONVERT(datetime_first_published, 'System.DateTime') and CONVERT(datetime_first_published, 'System.DateTime')<=#{endTime}#");
                         if (rowsNew.Count() > 0)
                         {
                             DataTable alertTableSelectedNew = rowsNew.CopyToDataTable();
@@ -845,7 +845,7 @@ namespace mjcheck4
                         var alertTableCandidatesUpd = queryAlert.CopyToDataTable();
 
 
-                        DataRow[] rowsUpd = alertTableCandidatesUpd.Select($"#{startTime}# < datetime_last_updated and datetime_last_updated<=#{endTime}#");
+                        DataRow[] rowsUpd = alertTableCandidatesUpd.Select($"#{startTime}# < CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endTime}#");
                         if (rowsUpd.Count() > 0)
                         {   
                             DataTable alertTableSelectedUpd = rowsUpd.CopyToDataTable();
@@ -1222,7 +1222,7 @@ namespace mjcheck4
         /// </summary>
         public static DataTable CheckDatetimeRange(DataTable dt, DateTime startDatetime, DateTime endDatetime)
         {
-            DataRow[] array = dt.Select($"#{startDatetime}# <= datetime_last_updated and datetime_last_updated<=#{endDatetime}#");
+            DataRow[] array = dt.Select($"#{startDatetime}# <= CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endDatetime}#");
             if (array.Length != 0)
             {
                 dt = array.CopyToDataTable().Copy();

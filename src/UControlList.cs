@@ -33,6 +33,10 @@ namespace mjcheck4
         {
             InitializeComponent();
             this.groupName = groupName;
+
+            // 作成時にグループの脆弱性情報と通知先を表示する
+            vulinfoDBGet();
+            mailAddressDBGet();
         }
 
         /// <summary>

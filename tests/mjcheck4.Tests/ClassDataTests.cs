@@ -16,7 +16,7 @@ namespace mjcheck4.Tests
         }
 
         [Fact]
-        public void GroupsAndMailGroupsComeBackFromTheDatabase()
+        public void GroupsAndMailGroupsComeBackFromTheDatabase() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -30,10 +30,10 @@ namespace mjcheck4.Tests
                     reloaded.getMailAddress("m1").Item3.AsEnumerable().Select(r => r["mail_address"].ToString()).OrderBy(a => a));
                 Assert.Equal("g1", reloaded.getFilterVul("g1").Item3.Rows[0]["group_name"]);
             }
-        }
+        });
 
         [Fact]
-        public void DeletingAGroupKeepsTheProductsAnotherGroupUses()
+        public void DeletingAGroupKeepsTheProductsAnotherGroupUses() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -46,6 +46,6 @@ namespace mjcheck4.Tests
                 Assert.Equal(new[] { "cpe:/a:sample:mail" }, reloaded.getTable("product").table.AsEnumerable().Select(r => r["cpe"].ToString()));
                 Assert.Equal(new[] { "g2" }, reloaded.getTable("vul_group").table.AsEnumerable().Select(r => r["group_name"].ToString()));
             }
-        }
+        });
     }
 }

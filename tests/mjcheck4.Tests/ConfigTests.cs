@@ -16,7 +16,7 @@ namespace mjcheck4.Tests
         }
 
         [Fact]
-        public void SystemSettingsOpenFromTheMainWindowAndCloseBackToIt()
+        public void SystemSettingsOpenFromTheMainWindowAndCloseBackToIt() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -33,10 +33,10 @@ namespace mjcheck4.Tests
                 Assert.True(form.Enabled);
                 Assert.False(form.getFormConfig().Visible);
             }
-        }
+        });
 
         [Fact]
-        public void MailGroupsAreCreatedRenamedAndDeleted()
+        public void MailGroupsAreCreatedRenamedAndDeleted() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs { Answer = DialogResult.Yes })
@@ -78,10 +78,10 @@ namespace mjcheck4.Tests
                 Assert.Equal("", reloaded.getTable("filter_alert").table.Rows[0]["mail_group_name"]);
                 Assert.Empty(form.getFormConfig().dataGridViewMailGroup.Rows);
             }
-        }
+        });
 
         [Fact]
-        public void ProxySettingsAreSavedAndTested()
+        public void ProxySettingsAreSavedAndTested() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -118,7 +118,7 @@ namespace mjcheck4.Tests
                 Assert.Equal(new object[] { 1L, "127.0.0.1", 1L, 1L, "user", "secret" },
                     new[] { proxy["proxy_enabled"], proxy["address"], proxy["port"], proxy["auth_enabled"], proxy["user"], proxy["password"] });
             }
-        }
+        });
 
         private const string SystemFile = @"<?xml version=""1.0"" standalone=""yes""?>
 <system>
@@ -134,7 +134,7 @@ namespace mjcheck4.Tests
 </system>";
 
         [Fact]
-        public void ASystemFileImportsItsGroupAndMailGroup()
+        public void ASystemFileImportsItsGroupAndMailGroup() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -152,10 +152,10 @@ namespace mjcheck4.Tests
                 Assert.Equal("m1", form.getFormConfig().dataGridViewMailGroup.Rows[0].Cells[0].Value);
                 Assert.Contains("g1", form.getFormAddMenu().dataGridViewMenu.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()));
             }
-        }
+        });
 
         [Fact]
-        public void ASystemFileMissingATableChangesNothing()
+        public void ASystemFileMissingATableChangesNothing() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -169,6 +169,6 @@ namespace mjcheck4.Tests
                 Assert.Equal("kept", reloaded.getTable("mail_group").table.Rows[0]["mail_group_name"]);
                 Assert.Empty(reloaded.getTable("vul_group").table.Rows);
             }
-        }
+        });
     }
 }

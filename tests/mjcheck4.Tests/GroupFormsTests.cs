@@ -52,7 +52,7 @@ namespace mjcheck4.Tests
             TestEnv.Field<DataGridView>(form, "dataGridViewVulCh").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()).ToList();
 
         [Fact]
-        public void TheMenuListsTheStoredGroupsAndGoesBack()
+        public void TheMenuListsTheStoredGroupsAndGoesBack() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -71,10 +71,10 @@ namespace mjcheck4.Tests
                     Assert.False(again.getFormAddMenu().Visible);
                 }
             }
-        }
+        });
 
         [Fact]
-        public void NewGroupNamesAreCheckedBeforeTheProductScreenOpens()
+        public void NewGroupNamesAreCheckedBeforeTheProductScreenOpens() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -94,10 +94,10 @@ namespace mjcheck4.Tests
                 Assert.Equal("mail", form.getFormAddVulMain().labelGroupName.Text);
                 Assert.Empty(GridCpes(form));
             }
-        }
+        });
 
         [Fact]
-        public void ProductsFoundByNameAreAddedWithTheirNamesAndMark()
+        public void ProductsFoundByNameAreAddedWithTheirNamesAndMark() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -121,7 +121,7 @@ namespace mjcheck4.Tests
                 Assert.Equal(new[] { "cpe:/a:sample:mail", "cpe:/a:other:thing" }, GridCpes(form));
                 Assert.Equal("-", form.getFormAddVulMain().dataGridViewMain.Rows[1].Cells[4].Value);
             }
-        }
+        });
 
         private static void ImportSbom(MainForm form, string file)
         {
@@ -133,7 +133,7 @@ namespace mjcheck4.Tests
         private const string Tag = "<SoftwareIdentity xmlns=\"http://standards.iso.org/iso/19770/-2/2015/schema.xsd\" name=\"x\" tagId=\"t\" version=\"1.0\">\n{0}\n</SoftwareIdentity>";
 
         [Fact]
-        public void SbomImportAddsItsCpesAndReportsBadFiles()
+        public void SbomImportAddsItsCpesAndReportsBadFiles() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -152,10 +152,10 @@ namespace mjcheck4.Tests
                 Assert.Equal(new[] { "cpe:/a:example:web_server" }, GridCpes(form));
                 Assert.True(form.getFormAddVulMain().Visible);
             }
-        }
+        });
 
         [Fact]
-        public void AnExportedSbomImportsBackToTheSameCpes()
+        public void AnExportedSbomImportsBackToTheSameCpes() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -173,10 +173,10 @@ namespace mjcheck4.Tests
                 ImportSbom(form, Path.GetFullPath("out.swidtag"));
                 Assert.Equal(new[] { "cpe:/a:example:web_server", "cpe:/o:testsys:test_os" }, GridCpes(form));
             }
-        }
+        });
 
         [Fact]
-        public void SavingStoresTheGroupItsProductsAndVulnerabilities()
+        public void SavingStoresTheGroupItsProductsAndVulnerabilities() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -198,10 +198,10 @@ namespace mjcheck4.Tests
                 Assert.Equal(new[] { "two" }, MainGridGroups(form));
                 Assert.Equal("two", form.getFormList().ViewTabControl.TabPages[0].Text);
             }
-        }
+        });
 
         [Fact]
-        public void EditingReplacesTheStoredProducts()
+        public void EditingReplacesTheStoredProducts() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -217,10 +217,10 @@ namespace mjcheck4.Tests
 
                 Assert.Equal(new[] { "cpe:/o:testsys:test_os" }, new ClassData(form).getProduct("g").Item3.AsEnumerable().Select(r => r["cpe"].ToString()));
             }
-        }
+        });
 
         [Fact]
-        public void RenamingReachesTheDatabaseAndTheGridsAndRefusesDuplicates()
+        public void RenamingReachesTheDatabaseAndTheGridsAndRefusesDuplicates() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs())
@@ -245,10 +245,10 @@ namespace mjcheck4.Tests
                 Assert.Contains("new", MainGridGroups(form));
                 Assert.Contains("new", form.getFormAddMenu().dataGridViewMenu.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()));
             }
-        }
+        });
 
         [Fact]
-        public void DeletingRemovesTheGroupAndWhatOnlyItUsed()
+        public void DeletingRemovesTheGroupAndWhatOnlyItUsed() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             using (Dialogs dialogs = new Dialogs { Answer = DialogResult.Yes })
@@ -268,6 +268,6 @@ namespace mjcheck4.Tests
                 Assert.Contains("JVNDB-2023-003456", ids);
                 Assert.Equal(new[] { "mail" }, MainGridGroups(form));
             }
-        }
+        });
     }
 }

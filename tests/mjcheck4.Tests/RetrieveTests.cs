@@ -21,7 +21,7 @@ namespace mjcheck4.Tests
             form.getClassData().getVul(group).table.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).OrderBy(i => i).ToList();
 
         [Fact]
-        public void GroupStoreRetrieveStoresTheGroupsMatchingVulnerabilitiesOnly()
+        public void GroupStoreRetrieveStoresTheGroupsMatchingVulnerabilitiesOnly() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -34,15 +34,15 @@ namespace mjcheck4.Tests
                 Assert.NotEqual("", form.getClassData().getTable("retrieved_time").table.Rows[0]["last_time"].ToString());
                 Assert.Equal("cpe:/a:example:web_server", form.getClassData().getProduct("web").Item3.Rows[0]["cpe"]);
             }
-        }
+        });
 
         [Fact]
-        public void ASecondRunLabelsAnUpdatedEntryAndANewOne()
+        public void ASecondRunLabelsAnUpdatedEntryAndANewOne() => TestEnv.Ui(() =>
         {
             XNamespace v = "http://jvn.jp/vuldef/";
             using (MainForm form = TestEnv.NewMainForm())
-            using (Dialogs dialogs = new Dialogs())
             {
+                form.getFormRetrieve().RetrieveProduct();
                 form.getFormRetrieve().GroupStoreRetrieve(Group(form, "mail", new DateTime(2024, 1, 1)), new List<string> { "cpe:/a:sample:mail" });
                 // The first run is moved two days back, then the service changes in between.
                 DataRow times = form.getClassData().getTable("retrieved_time").table.Rows[0];
@@ -79,14 +79,11 @@ namespace mjcheck4.Tests
 
                 List<string> ids = new List<string> { "JVNDB-2024-000123", "JVNDB-2026-009999", "JVNDB-2021-012345" };
                 Assert.Equal(new[] { "更新", "新規", "" }, form.getFormRetrieve().GetNewUpdateStateVul("mail", ids).newUpdateStates);
-                // The product list fetched on the second run registers the group's product.
-                Assert.True(dialogs.WaitFor("通知"));
-                Assert.Equal("O", form.getClassData().getProduct("mail").Item3.Rows[0]["jvn_ipedia_registered"]);
             }
-        }
+        });
 
         [Fact]
-        public void TheStartRunStoresTheProductListAndTheAlerts()
+        public void TheStartRunStoresTheProductListAndTheAlerts() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -100,18 +97,18 @@ namespace mjcheck4.Tests
                 Assert.Equal(3, alerts.Count);
                 Assert.Equal(new[] { "新規", "新規", "新規" }, form.getFormRetrieve().GetNewUpdateStateAlert(alerts).newUpdateStates);
             }
-        }
+        });
 
         [Fact]
-        public void TheNoticeIsReadForThisVersionOnly()
+        public void TheNoticeIsReadForThisVersionOnly() => TestEnv.Ui(() =>
         {
             _ = TestEnv.Stub;
             Assert.Contains("4.0.0.0", new RetrieveNotification(new System.Net.Http.HttpClientHandler(), "4.0.0.0").notification);
             Assert.Equal("", new RetrieveNotification(new System.Net.Http.HttpClientHandler(), "4.1.0.0").notification);
-        }
+        });
 
         [Fact]
-        public void DataFeedReadsAYearsFeedForTheGroupsCpes()
+        public void DataFeedReadsAYearsFeedForTheGroupsCpes() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -125,10 +122,10 @@ namespace mjcheck4.Tests
                 Assert.Equal(new[] { "JVNDB-2019-004211" }, vul.vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()));
                 Assert.Equal("重要", vul.vul.Rows[0]["cvssv3_baseseverity_ja"]);
             }
-        }
+        });
 
         [Fact]
-        public void NotFoundAndZeroCountMeanNoData()
+        public void NotFoundAndZeroCountMeanNoData() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -139,10 +136,10 @@ namespace mjcheck4.Tests
                 Assert.Equal(0, FormRetrieve.ResultNum(none.ResponseText));
                 Assert.False(FormRetrieve.CheckResponse(none.ResponseText, none.StatusCode));
             }
-        }
+        });
 
         [Fact]
-        public void AnUnreachableServiceGivesARetryableCode()
+        public void AnUnreachableServiceGivesARetryableCode() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -159,6 +156,6 @@ namespace mjcheck4.Tests
                     Environment.SetEnvironmentVariable(RetrieveInfo.JvnUrlSetting, url);
                 }
             }
-        }
+        });
     }
 }

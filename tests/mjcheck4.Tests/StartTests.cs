@@ -7,7 +7,7 @@ namespace mjcheck4.Tests
     public class StartTests
     {
         [Fact]
-        public void MainWindowStartsWithItsTitleButtonsAndData()
+        public void MainWindowStartsWithItsTitleButtonsAndData() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
             {
@@ -20,6 +20,6 @@ namespace mjcheck4.Tests
                 Assert.Contains("終了", shown);
                 Assert.Equal("DEFAULT", form.getClassData().getTable("proxy").table.Rows[0]["name"]);
             }
-        }
+        });
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
@@ -17,6 +18,60 @@ namespace mjcheck4.Tests
     public static class TestEnv
     {
         private static MyJvnStub.Server stub;
+        private static readonly BlockingCollection<Action> uiQueue = new BlockingCollection<Action>();
+        private static System.Threading.Thread uiThread;
+
+        /// <summary>
+        /// Runs a test body on the one thread that all the tests' forms live on: Mono's Windows
+        /// Forms does not take forms made on many threads.
+        /// </summary>
+        public static void Ui(Action body)
+        {
+            lock (uiQueue)
+            {
+                if (uiThread == null)
+                {
+                    uiThread = new System.Threading.Thread(() =>
+                    {
+                        foreach (Action action in uiQueue.GetConsumingEnumerable())
+                        {
+                            action();
+                        }
+                    }) { IsBackground = true };
+                    uiThread.SetApartmentState(System.Threading.ApartmentState.STA);
+                    uiThread.Start();
+                }
+            }
+            Exception error = null;
+            using (var done = new System.Threading.ManualResetEventSlim())
+            {
+                uiQueue.Add(() =>
+                {
+                    try
+                    {
+                        body();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    finally
+                    {
+                        // No form of one test stays open into the next.
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                        {
+                            form.Dispose();
+                        }
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            }
+        }
 
         public static MyJvnStub.Server Stub
         {
@@ -65,7 +120,7 @@ namespace mjcheck4.Tests
         }
 
         public static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+            (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
 
         public static void Click(object form, string button) => Field<Button>(form, button).PerformClick();
 
@@ -99,25 +154,6 @@ namespace mjcheck4.Tests
                 }
             };
             timer.Start();
-        }
-
-        /// <summary>Lets the message loop run until a box with this caption has been answered.</summary>
-        public bool WaitFor(string caption)
-        {
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                lock (Captions)
-                {
-                    if (Captions.Contains(caption))
-                    {
-                        return true;
-                    }
-                }
-                System.Threading.Thread.Sleep(20);
-            }
-            return false;
         }
 
         public void Dispose() => timer.Dispose();

@@ -51,8 +51,13 @@ namespace mjcheck4
             TabControl tabControl = (TabControl)sender;
             // ページの文字列を取得
             string tabName = tabControl.TabPages[e.Index].Text;
-            // The tab font is reassigned every time a tab is drawn.
-            tabControl.Font = new System.Drawing.Font("Meiryo UI", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
+            // The tab font is set when a tab is drawn. It is assigned only when it differs, since a
+            // new font repaints the tabs and draws them again.
+            System.Drawing.Font tabFont = new System.Drawing.Font("Meiryo UI", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
+            if (!tabControl.Font.Equals(tabFont))
+            {
+                tabControl.Font = tabFont;
+            }
 
             Brush brush, textBrush;
 

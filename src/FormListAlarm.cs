@@ -72,9 +72,7 @@ namespace mjcheck4
             {
                 return true;
             }
-            bool known = DateTime.TryParse(alert["date_last_updated"].ToString(), out DateTime date);
-            if ((DateTime.TryParse(filterAlert["date_last_updated"].ToString(), out DateTime from) && (!known || date.Date < from.Date))
-                || (DateTime.TryParse(filterAlert["date_last_updated_end"].ToString(), out DateTime to) && (!known || date.Date > to.Date)))
+            if (!UControlList.inWindow(alert["date_last_updated"], filterAlert["date_last_updated"], filterAlert["date_last_updated_end"]))
             {
                 return false;
             }

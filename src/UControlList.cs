@@ -82,9 +82,7 @@ namespace mjcheck4
             }
             foreach (string column in new[] { "date_first_published", "date_last_updated", "date_public" })
             {
-                bool known = DateTime.TryParse(vul[column].ToString(), out DateTime date);
-                if ((DateTime.TryParse(filter[column].ToString(), out DateTime from) && (!known || date.Date < from.Date))
-                    || (DateTime.TryParse(filter[column + "_end"].ToString(), out DateTime to) && (!known || date.Date > to.Date)))
+                if (!inWindow(vul[column], filter[column], filter[column + "_end"]))
                 {
                     return false;
                 }
@@ -92,6 +90,14 @@ namespace mjcheck4
             string stateColumn = state == "新規" ? "new_update_new" : state == "更新" ? "new_update_update" : "new_update_other";
             string severity = vul["cvssv3_baseseverity"].ToString();
             return isOn(filter[stateColumn]) && isOn(filter[severityColumn.ContainsKey(severity) ? severityColumn[severity] : "cvssv3_baseseverity_yet"]);
+        }
+
+        // 日付が期間内か（空の始点・終点は制限なし）
+        internal static bool inWindow(object value, object from, object to)
+        {
+            bool known = DateTime.TryParse(value.ToString(), out DateTime date);
+            return !((DateTime.TryParse(from.ToString(), out DateTime start) && (!known || date.Date < start.Date))
+                || (DateTime.TryParse(to.ToString(), out DateTime end) && (!known || date.Date > end.Date)));
         }
 
         // 表示フラグ（空は絞り込みなし、0/falseは非表示）

@@ -144,11 +144,14 @@ namespace mjcheck4.Tests
                 File.WriteAllText("links.swidtag", string.Format(Tag,
                     "<Link rel=\"component\" href=\"cpe:2.3:a:example:web_server:2.0:*:*:*:*:*:*:*\"/>\n<Link rel=\"component\" href=\"cpe:/a::\"/>"));
 
+                File.WriteAllText("nohref.swidtag", string.Format(Tag, "<Link rel=\"component\"/>"));
+
                 ImportSbom(form, "missing.swidtag");
                 ImportSbom(form, "broken.swidtag");
+                ImportSbom(form, "nohref.swidtag");
                 ImportSbom(form, "links.swidtag");
 
-                Assert.Equal(new[] { "E014_F004", "E014_F001", "E014_F003" }, dialogs.Captions);
+                Assert.Equal(new[] { "E014_F004", "E014_F001", "E014_F002", "E014_F003" }, dialogs.Captions);
                 Assert.Equal(new[] { "cpe:/a:example:web_server" }, GridCpes(form));
                 Assert.True(form.getFormAddVulMain().Visible);
             }

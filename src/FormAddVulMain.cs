@@ -57,10 +57,7 @@ namespace mjcheck4
                 mainForm.applicationExit();
                 return;
             }
-            foreach (DataRow row in product.Item3.Rows)
-            {
-                dataGridViewMain.Rows.Add(false, row["vendor_name"], row["product_name"], row["cpe"], row["jvn_ipedia_registered"]);
-            }
+            productRowsAdd(product.Item3);
 
             // 既存グループの収集開始日は変更しない
             DataRow group = storedGroup(groupName);
@@ -75,8 +72,13 @@ namespace mjcheck4
         {
             List<string> listed = dataGridViewMain.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[3].Value.ToString()).ToList();
             List<string> cpes = cpeTable.AsEnumerable().Select(r => r["cpe"].ToString()).Distinct().Where(c => !listed.Contains(c)).ToList();
-            var product = mainForm.getClassData().getCPEtoProduct(cpes);
-            foreach (DataRow row in product.Item3.Rows)
+            productRowsAdd(mainForm.getClassData().getCPEtoProduct(cpes).Item3);
+        }
+
+        // 製品（cpe, vendor_name, product_name, jvn_ipedia_registered）を一覧に追加する
+        private void productRowsAdd(DataTable product)
+        {
+            foreach (DataRow row in product.Rows)
             {
                 dataGridViewMain.Rows.Add(false, row["vendor_name"], row["product_name"], row["cpe"], row["jvn_ipedia_registered"]);
             }

@@ -1061,8 +1061,8 @@ namespace mjcheck4
                 //通知判定による通知処理
                 if (existRemove)
                 {
-                    // 通知メッセージを別タスクで表示する
-                    Task.Factory.StartNew(() => MessageBox.Show(NotifyMessage, "通知", MessageBoxButtons.OK));
+                    // 通知メッセージを表示し、OKが押されるまで待つ
+                    MessageBox.Show(NotifyMessage, "通知", MessageBoxButtons.OK);
 
                     //製品テーブルを書き換え
                     var resultUpdateProduct = UpdateProduct();

@@ -123,6 +123,23 @@ namespace mjcheck4.Tests
             }
         });
 
+        [Fact]
+        public void TheRegistrationNoticeIsAnsweredAndTheProductSearchOpens() => TestEnv.Ui(() =>
+        {
+            using (MainForm form = TestEnv.NewMainForm())
+            using (Dialogs dialogs = new Dialogs())
+            {
+                form.Show();
+                SavedGroup(form, "S", "cpe:/a:sample:mail", "cpe:/a:sample:calendar");
+                NewGroup(form, "T");
+                TestEnv.Click(form.getFormAddVulMain(), "colorButtonAddProduct");
+
+                Assert.Equal(new[] { "通知" }, dialogs.Captions);
+                Assert.True(form.getFormAddProduct().Visible);
+                Assert.Equal(5, form.getFormAddProduct().dataGridViewProduct.Rows.Count);
+            }
+        });
+
         private static void ImportSbom(MainForm form, string file)
         {
             TestEnv.Click(form.getFormAddVulMain(), "colorButtonAddSBOM");

@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using mjcheck4;
+using Xunit;
 
 namespace mjcheck4.Tests
 {
@@ -65,7 +66,8 @@ namespace mjcheck4.Tests
                         done.Set();
                     }
                 });
-                done.Wait();
+                // A dialog or wait that never ends fails the test instead of stalling the run.
+                Assert.True(done.Wait(TimeSpan.FromMinutes(2)), "the UI thread did not finish the test");
             }
             if (error != null)
             {

@@ -117,7 +117,10 @@ namespace mjcheck4
         private void colorButtonNew_Click(object sender, EventArgs e)
         {
             mainForm.getFormGroupName().classSet("New_Mail");
+            // Monoではこの画面のShowDialogが非表示の画面も無効にするため、名前入力画面を有効に戻して前面に出す
+            mainForm.getFormGroupName().Enabled = true;
             mainForm.getFormGroupName().Show();
+            mainForm.getFormGroupName().BringToFront();
             mainForm.getFormGroupName().focusSet();
         }
 
@@ -145,7 +148,9 @@ namespace mjcheck4
             mainForm.getFormGroupName().classSet("Change_Mail");
             mainForm.getFormGroupName().selectGroupName = groupName;
             mainForm.getFormGroupName().nameSet(groupName);
+            mainForm.getFormGroupName().Enabled = true;
             mainForm.getFormGroupName().Show();
+            mainForm.getFormGroupName().BringToFront();
             mainForm.getFormGroupName().focusSet();
         }
 
@@ -207,8 +212,17 @@ namespace mjcheck4
             List<DataTable> listDT = new List<DataTable>();
             try
             {
+                // データベースと同じ列名のテーブルに読み込む（テーブルと同名の要素も列として読む）
                 DataSet ds = new DataSet();
-                ds.ReadXml(fileName);
+                foreach (string name in systemFileTables.Where(n => n != null))
+                {
+                    DataTable read = ds.Tables.Add(name);
+                    foreach (DataColumn column in mainForm.getClassData().getTable(name).table.Columns)
+                    {
+                        read.Columns.Add(column.ColumnName);
+                    }
+                }
+                ds.ReadXml(fileName, XmlReadMode.IgnoreSchema);
                 foreach (string name in systemFileTables)
                 {
                     if (name == null)
@@ -216,18 +230,18 @@ namespace mjcheck4
                         listDT.Add(new DataTable());
                         continue;
                     }
-                    if (!ds.Tables.Contains(name))
+                    if (ds.Tables[name].Rows.Count == 0)
                     {
                         throw new Mjcheck4DBException("システムファイルに" + name + "がありません。");
                     }
-                    // データベースと同じ列・型のテーブルに読み替える
+                    // データベースと同じ列・型のテーブルに読み替える（同名の内側の要素が作る空の行は除く）
                     DataTable dt = mainForm.getClassData().getTable(name).table.Clone();
-                    foreach (DataRow source in ds.Tables[name].Rows)
+                    foreach (DataRow source in ds.Tables[name].Rows.Cast<DataRow>().Where(r => r.ItemArray.Any(v => v.ToString() != "")))
                     {
                         DataRow row = dt.NewRow();
-                        foreach (DataColumn column in ds.Tables[name].Columns.Cast<DataColumn>().Where(c => dt.Columns.Contains(c.ColumnName)))
+                        foreach (DataColumn column in dt.Columns)
                         {
-                            row[column.ColumnName] = source[column].ToString() == "" ? DBNull.Value : source[column];
+                            row[column.ColumnName] = source[column.ColumnName].ToString() == "" ? DBNull.Value : source[column.ColumnName];
                         }
                         dt.Rows.Add(row);
                     }

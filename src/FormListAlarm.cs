@@ -83,7 +83,8 @@ namespace mjcheck4
 
         private void setFilterDB()
         {
-            filterAlert = mainForm.getClassData().getTable("filter_alert").table.AsEnumerable().FirstOrDefault(r => r["name"].ToString() == "DEFAULT");
+            // 後の読み込みで消されないよう写しの行を持つ
+            filterAlert = mainForm.getClassData().getTable("filter_alert").table.Copy().AsEnumerable().FirstOrDefault(r => r["name"].ToString() == "DEFAULT");
             listSet();
         }
 

@@ -148,7 +148,7 @@ namespace mjcheck4
             Regex regex = new Regex("['\"<>|]", RegexOptions.None);
 
             //入力された文字列をメールアドレスごとにわける
-            string[] addressInput = this.richTextBoxMail.Text.Split(new string[] { "\n" }, StringSplitOptions.None);
+            string[] addressInput = this.richTextBoxMail.Text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
             // The check uses the raw text, so input made only of blank lines or spaces passes
             // here; those lines are skipped below and may leave an empty list to save.

@@ -81,6 +81,64 @@ namespace mjcheck4.Tests
         });
 
         [Fact]
+        public void EditedAddressesAreSavedAsTheScreenShowsThem() => TestEnv.Ui(() =>
+        {
+            using (MainForm form = TestEnv.NewMainForm())
+            using (Dialogs dialogs = new Dialogs())
+            {
+                form.getClassData().setMailGroup("Ops", new[] { "ops@corp.example", "sec@corp.example" });
+                form.getFormConfig().mailGroupInfoDBGet();
+                form.getFormConfig().Show();
+                SelectMailGroup(form, "Ops");
+                RichTextBox addresses = TestEnv.Field<RichTextBox>(form.getFormMailGroup(), "richTextBoxMail");
+                using (new WhenShown(form.getFormMailGroup(), () =>
+                {
+                    addresses.Text += "\nnoc@corp.example";
+                    TestEnv.Click(form.getFormMailGroup(), "colorButtonSet");
+                    Assert.False(form.getFormMailGroup().Visible);
+                }))
+                {
+                    TestEnv.Click(form.getFormConfig(), "colorButtonEdit");
+                }
+                Assert.Empty(dialogs.Captions);
+                Assert.Equal(3, new ClassData(form).getMailAddress("Ops").Item3.Rows.Count);
+            }
+        });
+
+        /// <summary>グループ設定 first, then システム設定 as the main window opens it: its dialogs take input, and an import follows a rename.</summary>
+        [Fact]
+        public void MailGroupDialogsOpenEnabledAndAnImportFollowsARename() => TestEnv.Ui(() =>
+        {
+            using (MainForm form = TestEnv.NewMainForm())
+            using (Dialogs dialogs = new Dialogs())
+            {
+                form.Show();
+                TestEnv.Click(form, "colorButtonGroup");
+                TestEnv.Click(form.getFormAddMenu(), "colorButtonNew");
+                TestEnv.Click(form.getFormGroupName(), "colorButtonBack");
+                TestEnv.Click(form.getFormAddMenu(), "colorButtonBack");
+                form.getClassData().setMailGroup("Ops", new[] { "ops@corp.example" });
+                form.getFormConfig().mailGroupInfoDBGet();
+                File.WriteAllText("system.xml", SystemFile);
+                using (new WhenShown(form.getFormConfig(), () =>
+                {
+                    SelectMailGroup(form, "Ops");
+                    TestEnv.Click(form.getFormConfig(), "colorButtonChange");
+                    Assert.True(form.getFormGroupName().Enabled);
+                    form.getFormGroupName().richTextBoxGroupName.Text = "Ops2";
+                    TestEnv.Click(form.getFormGroupName(), "colorButtonNewSet");
+                    form.getFormConfig().systemFileImport(Path.GetFullPath("system.xml"));
+                    TestEnv.Click(form.getFormConfig(), "colorButtonBack");
+                }))
+                {
+                    TestEnv.Click(form, "colorButtonSystem");
+                }
+                Assert.Equal(new[] { "通知" }, dialogs.Captions);
+                Assert.True(form.Visible);
+            }
+        });
+
+        [Fact]
         public void ProxySettingsAreSavedAndTested() => TestEnv.Ui(() =>
         {
             using (MainForm form = TestEnv.NewMainForm())
@@ -149,7 +207,8 @@ namespace mjcheck4.Tests
                 Assert.Equal("m1", reloaded.getTable("mail_group").table.Rows[0]["mail_group_name"]);
                 Assert.Equal("Test", reloaded.getFilterVul("g1").Item3.Rows[0]["title"]);
                 Assert.Contains(reloaded.getVul("g1").table.AsEnumerable(), r => r["vulinfo_id"].ToString() == "JVNDB-2026-005151");
-                Assert.Equal("m1", form.getFormConfig().dataGridViewMailGroup.Rows[0].Cells[0].Value);
+                Assert.Equal(new object[] { "m1", "a@example.com" }, new[] { form.getFormConfig().dataGridViewMailGroup.Rows[0].Cells[0].Value, form.getFormConfig().dataGridViewMailGroup.Rows[0].Cells[1].Value });
+                Assert.Equal(new object[] { "a@example.com" }, reloaded.getTable("mail_address").table.AsEnumerable().Select(r => r["mail_address"]));
                 Assert.Contains("g1", form.getFormAddMenu().dataGridViewMenu.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()));
             }
         });

@@ -184,7 +184,9 @@ namespace mjcheck4.Tests
                     }
                     catch (Exception ex)
                     {
+                        // The dialog is ended so that the test fails instead of waiting.
                         Error = ex;
+                        form.Hide();
                     }
                 }
             };

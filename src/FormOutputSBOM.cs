@@ -124,7 +124,7 @@ namespace mjcheck4
                 // save
                 xmldoc.Save(filename, SaveOptions.None);
             }
-            catch (IOException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 MessageBox.Show(errMsg["E013_L002"].ToString(), "E013_L002", MessageBoxButtons.OK);
                 // After a failed save the caller still hides this screen and returns to the

@@ -362,9 +362,11 @@ namespace mjcheck4
                 {                  
                     int startItem = _overviewResultsPerPage * (pageCount + 1) + 1;
                     RetrieveInfo nextRetrieve = new RetrieveInfo(url + $"&startItem={startItem}", "api", _httpClientHandler, _version);
-                    // Later pages are added without a CheckResponse, so a failed page reaches
-                    // ExtractVulinfoIds as it is.
-                    overviewXmls.Add(nextRetrieve.ResponseText);
+                    // A failed page is left out, as a failed first page is.
+                    if (FormRetrieve.CheckResponse(nextRetrieve.ResponseText, nextRetrieve.StatusCode))
+                    {
+                        overviewXmls.Add(nextRetrieve.ResponseText);
+                    }
                 }
             }
             return ExtractVulinfoIds(overviewXmls);
@@ -416,7 +418,10 @@ namespace mjcheck4
                 }
                 RetrieveInfo retrieve = new RetrieveInfo(apiUrl + string.Join("+", queries), "api", _httpClientHandler, _version);
 
-                ExtractDetail(retrieve.ResponseText, cpes_target);
+                if (FormRetrieve.CheckResponse(retrieve.ResponseText, retrieve.StatusCode))
+                {
+                    ExtractDetail(retrieve.ResponseText, cpes_target);
+                }
             }
         }
 

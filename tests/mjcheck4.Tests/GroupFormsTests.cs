@@ -187,6 +187,13 @@ namespace mjcheck4.Tests
                 string text = File.ReadAllText("out.swidtag");
                 Assert.Contains("name=\"g\"", text);
                 Assert.Contains("tagId=\"" + uuid + "\"", text);
+                // A destination that can't be written (here a folder) gets the message, not a crash.
+                Directory.CreateDirectory("folder.swidtag");
+                using (Dialogs dialogs = new Dialogs())
+                {
+                    TestEnv.Call(form.getFormOutputSBOM(), "exportXML", Path.GetFullPath("folder.swidtag"));
+                    Assert.Equal(new[] { "E013_L002" }, dialogs.Captions);
+                }
 
                 TestEnv.Click(form.getFormAddVulMain(), "colorButtonBack");
                 NewGroup(form, "h");

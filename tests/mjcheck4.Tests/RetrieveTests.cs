@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
 
@@ -79,6 +83,58 @@ namespace mjcheck4.Tests
 
                 List<string> ids = new List<string> { "JVNDB-2024-000123", "JVNDB-2026-009999", "JVNDB-2021-012345" };
                 Assert.Equal(new[] { "更新", "新規", "" }, form.getFormRetrieve().GetNewUpdateStateVul("mail", ids).newUpdateStates);
+            }
+        });
+
+        /// <summary>Answers 404 to the requests whose URL holds one of the given parts and sends the others on.</summary>
+        private class NotFoundFor : HttpClientHandler
+        {
+            private readonly string[] parts;
+
+            public NotFoundFor(params string[] parts) => this.parts = parts;
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                parts.Any(p => request.RequestUri.ToString().Contains(p))
+                    ? Task.FromResult(new HttpResponseMessage(HttpStatusCode.NotFound) { Content = new StringContent("Not Found") })
+                    : base.SendAsync(request, cancellationToken);
+        }
+
+        [Fact]
+        public void AFailedPageOrDetailAnswerLeavesTheOtherEntries() => TestEnv.Ui(() =>
+        {
+            XNamespace v = "http://jvn.jp/vuldef/";
+            using (MainForm form = TestEnv.NewMainForm())
+            {
+                // 55 copies of a recent entry make a second overview page.
+                List<XElement> copies;
+                lock (TestEnv.Stub.Data)
+                {
+                    XElement vulns = TestEnv.Stub.Data.Root.Element("vulnerabilities");
+                    XElement recent = vulns.Elements().First(e => (string)e.Element(v + "VulinfoID") == "JVNDB-2026-005050");
+                    copies = Enumerable.Range(1, 55).Select(i => new XElement(recent)).ToList();
+                    for (int i = 0; i < copies.Count; i++)
+                    {
+                        copies[i].Element(v + "VulinfoID").Value = $"JVNDB-2026-1{i:D5}";
+                    }
+                    vulns.Add(copies);
+                }
+                try
+                {
+                    // The second page and the detail request holding the first ten entries fail.
+                    FormRetrieve retrieve = form.getFormRetrieve();
+                    RetrieveVul vul = new RetrieveVul(DateTime.Now.AddDays(-5), DateTime.Now, new List<string> { "cpe:/a:example:web_server" },
+                        retrieve.GetDataTable("vul", true), new NotFoundFor("startItem=51", "JVNDB-2026-005050"), retrieve.GetVersion());
+
+                    Assert.Equal(40, vul.vul.Rows.Count);
+                    Assert.DoesNotContain(vul.vul.AsEnumerable(), r => r["vulinfo_id"].ToString() == "JVNDB-2026-005050");
+                }
+                finally
+                {
+                    lock (TestEnv.Stub.Data)
+                    {
+                        copies.ForEach(c => c.Remove());
+                    }
+                }
             }
         });
 

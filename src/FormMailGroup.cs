@@ -150,9 +150,8 @@ namespace mjcheck4
             //入力された文字列をメールアドレスごとにわける
             string[] addressInput = this.richTextBoxMail.Text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
-            // The check uses the raw text, so input made only of blank lines or spaces passes
-            // here; those lines are skipped below and may leave an empty list to save.
-            if (richTextBoxMail.Text == "")
+            // Input made only of blank lines or spaces holds no address either.
+            if (string.IsNullOrWhiteSpace(richTextBoxMail.Text))
             {
                 //1つもメールアドレスが入力されていない場合エラー
                 MessageBox.Show("最低でも一つ以上のメールアドレスを記載してください。", "E026_I002", MessageBoxButtons.OK);

@@ -183,6 +183,7 @@ namespace mjcheck4
             {
                 filename = sfd.FileName;
             }
+            sfd.Dispose();
 
             // Cancelling the dialog leaves the name empty, so nothing is written and this screen
             // stays open.

@@ -497,14 +497,14 @@ namespace mjcheck4
         /// </summary>
         public void RetrieveAlert(DateTime endDatetime)
         {
-            DateTime? lastTime = GetLastTime();
-            if (!lastTime.HasValue)
-            {
-                lastTime = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Local);
-            }
             DataTable alert = new DataTable();
             try
             {
+                DateTime? lastTime = GetLastTime();
+                if (!lastTime.HasValue)
+                {
+                    lastTime = new DateTime(2018, 1, 1, 0, 0, 0, DateTimeKind.Local);
+                }
                 RetrieveAlert ret = new RetrieveAlert(lastTime.Value, endDatetime, GetDataTable("alert", true), GetProxySetting(), GetVersion());
                 alert = ret.alert;
             }

@@ -1119,7 +1119,7 @@ public partial class MainForm : Form
             hh = (int)Math.Floor(screenHeight / 2d) - (int)Math.Floor(formHeight / 2d);
         }
         
-        return new Point(ww, hh);
+        return new Point(screen.WorkingArea.X + ww, screen.WorkingArea.Y + hh);
     }
 
     /// <summary>
@@ -1182,7 +1182,10 @@ public partial class MainForm : Form
             // half, below this band.
             r3.Height = (r3.Height / 2) - 2;
 
-            e.Graphics.FillRectangle(new SolidBrush(this.dataGridViewVulCh.ColumnHeadersDefaultCellStyle.BackColor), r3);
+            using (SolidBrush brush = new SolidBrush(this.dataGridViewVulCh.ColumnHeadersDefaultCellStyle.BackColor))
+            {
+                e.Graphics.FillRectangle(brush, r3);
+            }
 
             var h2 = r3.Height / 2;
 
@@ -1193,14 +1196,17 @@ public partial class MainForm : Form
                 r3.Width,
                 h2 + 10);
 
-            TextRenderer.DrawText(e.Graphics,
-                "今回収集",
-                new Font("Meiryo UI", 11, FontStyle.Regular),
-                r4,
-                SystemColors.ControlText,
-                TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            using (Font font = new Font("Meiryo UI", 11, FontStyle.Regular))
+            {
+                TextRenderer.DrawText(e.Graphics,
+                    "今回収集",
+                    font,
+                    r4,
+                    SystemColors.ControlText,
+                    TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
 
-            e.Graphics.DrawLine(new Pen(Color.DarkGray), new Point(r3.X, r3.Bottom), new Point(r3.X + r3.Width, r3.Bottom));
+            e.Graphics.DrawLine(Pens.DarkGray, new Point(r3.X, r3.Bottom), new Point(r3.X + r3.Width, r3.Bottom));
         }
     }
 
@@ -1226,7 +1232,10 @@ public partial class MainForm : Form
             r3.Width = (r3.Width * 2) - 2;
             r3.Height = (r3.Height / 2) - 2;
 
-            e.Graphics.FillRectangle(new SolidBrush(this.dataGridViewAlertCh.ColumnHeadersDefaultCellStyle.BackColor), r3);
+            using (SolidBrush brush = new SolidBrush(this.dataGridViewAlertCh.ColumnHeadersDefaultCellStyle.BackColor))
+            {
+                e.Graphics.FillRectangle(brush, r3);
+            }
 
             var h2 = r3.Height / 2;
 
@@ -1235,14 +1244,17 @@ public partial class MainForm : Form
                 r3.Width,
                 h2 + 10);
 
-            TextRenderer.DrawText(e.Graphics,
-                "今回収集",
-                new Font("Meiryo UI", 11, FontStyle.Regular),
-                r4,
-                SystemColors.ControlText,
-                TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            using (Font font = new Font("Meiryo UI", 11, FontStyle.Regular))
+            {
+                TextRenderer.DrawText(e.Graphics,
+                    "今回収集",
+                    font,
+                    r4,
+                    SystemColors.ControlText,
+                    TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            }
 
-            e.Graphics.DrawLine(new Pen(Color.DarkGray),
+            e.Graphics.DrawLine(Pens.DarkGray,
                 new Point(r3.X, r3.Bottom),
                 new Point(r3.X + r3.Width, r3.Bottom));
         }

@@ -278,10 +278,8 @@ namespace mjcheck4
                 // least once per week boundary.
                 for (int i = 1; i < diffDays; i++)
                 {
-                    // "ddd" yields the abbreviated day name for the current culture. The 日 match
-                    // only works under a Japanese culture, and under other cultures this check
-                    // never triggers.
-                    weekdays.Add(createdDate.AddDays(i).ToString("ddd"));
+                    // The abbreviated day name is taken in Japanese, so 日 matches under any culture.
+                    weekdays.Add(createdDate.AddDays(i).ToString("ddd", System.Globalization.CultureInfo.GetCultureInfo("ja-JP")));
                 }
                 if (weekdays.Contains("日"))
                 {

@@ -1022,8 +1022,8 @@ namespace mjcheck4
 
                 //何か増えていないか比較
                 var subadd = dtCPERetrieved.AsEnumerable().Except(dtCPEcurrent.AsEnumerable(), DataRowComparer.Default);
-                // CPEs that are new in the retrieved list. Unlike the removal pass, this match
-                // against dtproduct is case-sensitive.
+                // CPEs that are new in the retrieved list. As in the removal pass, the match
+                // against dtproduct ignores case.
                 if (subadd.Any())
                 {
                     // The variable is reused for the added set. Its name does not reflect that.
@@ -1041,15 +1041,15 @@ namespace mjcheck4
 
                             // 増えた場合はJVN iPedia登録状態にしとく
                             dtproduct.AsEnumerable().
-                            Where(t => t["cpe"].ToString() == row["cpe"].ToString()).
+                            Where(t => t["cpe"].ToString().ToLower() == row["cpe"].ToString().ToLower()).
                             ToList().ForEach(t => t["vendor_name"] = dtJVNipedia.Select("cpe='" + row["cpe"].ToString() + "'")[0]["vendor_name"].ToString());
 
                             dtproduct.AsEnumerable().
-                            Where(t => t["cpe"].ToString() == row["cpe"].ToString()).
+                            Where(t => t["cpe"].ToString().ToLower() == row["cpe"].ToString().ToLower()).
                             ToList().ForEach(t => t["product_name"] = dtJVNipedia.Select("cpe='" + row["cpe"].ToString() + "'")[0]["product_name"].ToString());
 
                             dtproduct.AsEnumerable().
-                            Where(t => t["cpe"].ToString() == row["cpe"].ToString()).
+                            Where(t => t["cpe"].ToString().ToLower() == row["cpe"].ToString().ToLower()).
                             ToList().ForEach(t => t["jvn_ipedia_registered"] = "O");
                         }
                     }
@@ -2791,6 +2791,7 @@ namespace mjcheck4
                     dt.Rows.Add(dr);
                 }
             }
+            parser.Close();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace mjcheck4
 
         public FormRetrieve(MainForm mainForm)
         {
-            (this).InitializeComponent();
+            InitializeComponent();
             this.mainForm = mainForm;
         }
 
@@ -218,10 +218,10 @@ namespace mjcheck4
                 // A failed parse is ignored here and leaves DateTime.MinValue as the start.
                 DateTime.TryParse(groupRow["start_datetime"].ToString(), out startDatetime);
                 RetrieveVul retrieve_vul = new RetrieveVul(startDatetime, endDatetime, cpes, GetDataTable("vul", true), GetProxySetting(), GetVersion());
-                foreach (string num in retrieve_vul.vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList())
+                foreach (string vulinfoId in retrieve_vul.vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList())
                 {
                     DataRow row = vul_belongs_to_vul_group.NewRow();
-                    row["vulinfo_id"] = num;
+                    row["vulinfo_id"] = vulinfoId;
                     row["group_name"] = groupName;
                     vul_belongs_to_vul_group.Rows.Add(row);
                 }
@@ -249,12 +249,10 @@ namespace mjcheck4
             {
                 // Entries are saved before the group and the links, and each save stops the
                 // sequence with FN_002 on a nonzero result.
-                var data = mainForm.getClassData().setVulDB(vul);
-                int num2 = data.returnValue;
-                string exceptionMessage = data.exceptionMessage;
-                if (num2 != 0)
+                var vulResult = mainForm.getClassData().setVulDB(vul);
+                if (vulResult.returnValue != 0)
                 {
-                    throw new Mjcheck4DBException(exceptionMessage)
+                    throw new Mjcheck4DBException(vulResult.exceptionMessage)
                     {
                         Data =
                           {
@@ -277,12 +275,10 @@ namespace mjcheck4
 
             // Commits the flag change in memory before the table is handed to setVulGroup.
             vul_group.AcceptChanges();
-            var data2 = mainForm.getClassData().setVulGroup(vul_group, cpes);
-            int num3 = data2.returnValue;
-            string exceptionMessage2 = data2.exceptionMessage;
-            if (num3 != 0)
+            var groupResult = mainForm.getClassData().setVulGroup(vul_group, cpes);
+            if (groupResult.returnValue != 0)
             {
-                throw new Mjcheck4DBException(exceptionMessage2)
+                throw new Mjcheck4DBException(groupResult.exceptionMessage)
                 {
                     Data =
           {
@@ -299,12 +295,10 @@ namespace mjcheck4
             }
             if (vul_belongs_to_vul_group.Rows.Count > 0)
             {
-                var data3 = mainForm.getClassData().setVulBelongsVulGroupDB(vul_belongs_to_vul_group);
-                int num4 = data3.returnValue;
-                string exceptionMessage3 = data3.exceptionMessage;
-                if (num4 != 0)
+                var linkResult = mainForm.getClassData().setVulBelongsVulGroupDB(vul_belongs_to_vul_group);
+                if (linkResult.returnValue != 0)
                 {
-                    throw new Mjcheck4DBException(exceptionMessage3)
+                    throw new Mjcheck4DBException(linkResult.exceptionMessage)
                     {
                         Data =
             {
@@ -329,27 +323,27 @@ namespace mjcheck4
         /// </summary>
         public void RetrieveVulForExistingGroup(DateTime endDatetime, string newGroupName)
         {
-            DataTable dataTable = new DataTable();
-            DataTable dataTable2 = new DataTable();
-            DataTable dataTable3 = new DataTable();
+            DataTable vul = new DataTable();
+            DataTable vul_group = new DataTable();
+            DataTable vul_belongs_to_vul_group = new DataTable();
             try
             {
-                dataTable = GetDataTable("vul", true);
+                vul = GetDataTable("vul", true);
                 // Not cleared, because the full list of stored groups is needed.
-                dataTable2 = GetDataTable("vul_group", false);
-                dataTable3 = GetDataTable("vul_belongs_to_vul_group", true);
+                vul_group = GetDataTable("vul_group", false);
+                vul_belongs_to_vul_group = GetDataTable("vul_belongs_to_vul_group", true);
                 // The group being registered is removed so that only RetrieveVulForNewGroup
                 // downloads it.
-                if (dataTable2.Select("group_name='" + newGroupName + "'").Count() > 0)
+                if (vul_group.Select("group_name='" + newGroupName + "'").Count() > 0)
                 {
-                    foreach (DataRow row in dataTable2.Select("group_name='" + newGroupName + "'"))
+                    foreach (DataRow row in vul_group.Select("group_name='" + newGroupName + "'"))
                     {
-                        dataTable2.Rows.Remove(row);
+                        vul_group.Rows.Remove(row);
                     }
-                    dataTable2.AcceptChanges();
+                    vul_group.AcceptChanges();
                 }
                 // With no groups left, nothing is downloaded or written.
-                if (dataTable2.Rows.Count == 0)
+                if (vul_group.Rows.Count == 0)
                 {
                     return;
                 }
@@ -369,29 +363,28 @@ namespace mjcheck4
             }
                     };
                 }
-                DateTime value = lastTime.Value;
-                foreach (DataRow row2 in dataTable2.Rows)
+                foreach (DataRow groupRow in vul_group.Rows)
                 {
-                    string groupName = row2["group_name"].ToString();
+                    string groupName = groupRow["group_name"].ToString();
                     List<string> cpesBelongsToVulGroup = GetCpesBelongsToVulGroup(groupName);
                     // Each group is queried with its own CPE list. GetCpesBelongsToVulGroup throws
                     // if the group has no stored products.
-                    RetrieveVul retrieveVul = new RetrieveVul(value, endDatetime, cpesBelongsToVulGroup, GetDataTable("vul", true), GetProxySetting(), GetVersion());
-                    List<string> allOld = retrieveVul.vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
+                    RetrieveVul retrieveVul = new RetrieveVul(lastTime.Value, endDatetime, cpesBelongsToVulGroup, GetDataTable("vul", true), GetProxySetting(), GetVersion());
+                    List<string> downloadedIds = retrieveVul.vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
                     // Adds a link row for each downloaded entry, except group and entry pairs that
                     // are already stored.
-                    dataTable3 = NewVulBelongsToVulGroupTable(dataTable3, groupName, allOld);
-                    List<string> allUpdated = dataTable.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
+                    vul_belongs_to_vul_group = NewVulBelongsToVulGroupTable(vul_belongs_to_vul_group, groupName, downloadedIds);
+                    List<string> collectedIds = vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
 
-                    // dataTable accumulates entries across groups, so an entry shared by two
+                    // vul accumulates entries across groups, so an entry shared by two
                     // groups is imported once. For example, if group A yields {1, 2} and group B
                     // yields {2, 3}, B adds only 3.
-                    foreach (var vulinfoID in allOld.Except(allUpdated))
+                    foreach (var vulinfoID in downloadedIds.Except(collectedIds))
                     {
-                        DataRow[] array = retrieveVul.vul.Select("vulinfo_id='" + vulinfoID + "'");
+                        DataRow[] downloadedRows = retrieveVul.vul.Select("vulinfo_id='" + vulinfoID + "'");
                         // The Select on the downloaded table always finds a row, because the id
                         // came from that same table.
-                        dataTable.ImportRow(array[0]);
+                        vul.ImportRow(downloadedRows[0]);
                     }
                     
                 }
@@ -411,14 +404,12 @@ namespace mjcheck4
             ///産出物
             ///vul
             ///vul_group
-            if (dataTable.Rows.Count > 0)
+            if (vul.Rows.Count > 0)
             {
-                var data = mainForm.getClassData().setVulDB(dataTable);
-                int num = data.returnValue;
-                string exceptionMessage = data.exceptionMessage;
-                if (num != 0)
+                var vulResult = mainForm.getClassData().setVulDB(vul);
+                if (vulResult.returnValue != 0)
                 {
-                    throw new Mjcheck4DBException(exceptionMessage)
+                    throw new Mjcheck4DBException(vulResult.exceptionMessage)
                     {
                         Data =
             {
@@ -434,14 +425,12 @@ namespace mjcheck4
                     };
                 }
             }
-            if (dataTable3.Rows.Count > 0)
+            if (vul_belongs_to_vul_group.Rows.Count > 0)
             {
-                var data2 = mainForm.getClassData().setVulBelongsVulGroupDB(dataTable3);
-                int num2 = data2.returnValue;
-                string exceptionMessage2 = data2.exceptionMessage;
-                if (num2 != 0)
+                var linkResult = mainForm.getClassData().setVulBelongsVulGroupDB(vul_belongs_to_vul_group);
+                if (linkResult.returnValue != 0)
                 {
-                    throw new Mjcheck4DBException(exceptionMessage2)
+                    throw new Mjcheck4DBException(linkResult.exceptionMessage)
                     {
                         Data =
             {
@@ -459,19 +448,16 @@ namespace mjcheck4
             }
             // Groups still flagged new have now had a refresh from last_time, so from here on they
             // count as existing. The newly registered group was removed above and keeps its flag.
-            DataRow[] array2 = dataTable2.Select("new = 1");
-            if (array2.Count() != 0)
+            DataRow[] newGroupRows = vul_group.Select("new = 1");
+            if (newGroupRows.Count() != 0)
             {
-                DataRow[] array3 = array2;
-                foreach (DataRow dataRow in array3)
+                foreach (DataRow groupRow in newGroupRows)
                 {
-                    string text2 = dataRow["group_name"].ToString();
-                    var data3 = mainForm.getClassData().setExistingVulGroup(text2);
-                    int num3 = data3.returnValue;
-                    string exceptionMessage3 = data3.exceptionMessage;
-                    if (num3 != 0)
+                    string groupName = groupRow["group_name"].ToString();
+                    var existingResult = mainForm.getClassData().setExistingVulGroup(groupName);
+                    if (existingResult.returnValue != 0)
                     {
-                        throw new Mjcheck4DBException(exceptionMessage3)
+                        throw new Mjcheck4DBException(existingResult.exceptionMessage)
                         {
                             Data =
               {
@@ -525,12 +511,10 @@ namespace mjcheck4
 
             if (alert.Rows.Count > 0)
             {
-                var data = mainForm.getClassData().setAlertDB(alert);
-                int num = data.returnValue;
-                string exceptionMessage = data.exceptionMessage;
-                if (num != 0)
+                var alertResult = mainForm.getClassData().setAlertDB(alert);
+                if (alertResult.returnValue != 0)
                 {
-                    throw new Mjcheck4DBException(exceptionMessage)
+                    throw new Mjcheck4DBException(alertResult.exceptionMessage)
                     {
                         Data =
                           {
@@ -576,12 +560,10 @@ namespace mjcheck4
             ///産出物
             ///jvn_ipedia_product
 
-            var data = mainForm.getClassData().setProductListDB(jvn_ipedia_product);
-            int num = data.returnValue;
-            string exceptionMessage = data.exceptionMessage;
-            if (num != 0)
+            var productResult = mainForm.getClassData().setProductListDB(jvn_ipedia_product);
+            if (productResult.returnValue != 0)
             {
-                throw new Mjcheck4DBException(exceptionMessage)
+                throw new Mjcheck4DBException(productResult.exceptionMessage)
                 {
                     Data =
                           {
@@ -618,8 +600,7 @@ namespace mjcheck4
                 DataRow[] rowsWithGroupName = vulGroup.Select($"group_name='{groupName}'");
                 if (rowsWithGroupName.Count() == 0)
                 {
-                    Mjcheck4DBException ex = new Mjcheck4DBException($"グループ{groupName}がvul_groupテーブルに存在しません。");
-                    return (101, ex.Message, "FN_015", new List<string>());
+                    return (101, $"グループ{groupName}がvul_groupテーブルに存在しません。", "FN_015", new List<string>());
                 }
                 else
                 {
@@ -627,8 +608,7 @@ namespace mjcheck4
 
                     if (!lastTime.HasValue)
                     {
-                        Mjcheck4DBException ex = new Mjcheck4DBException($"retrieve_timeテーブルのlast_timeがnullです。");
-                        return (101, ex.Message, "FN_015", new List<string>());
+                        return (101, "retrieve_timeテーブルのlast_timeがnullです。", "FN_015", new List<string>());
                     }
                     else
                     {
@@ -643,8 +623,7 @@ namespace mjcheck4
                         var vulTableSelected = queryVul.CopyToDataTable();
 
 
-                        var rowNew = row["new"];
-                        if (Convert.ToInt32(rowNew) == 1)
+                        if (Convert.ToInt32(row["new"]) == 1)
                         {
 
                             DateTime.TryParse(row["start_datetime"].ToString(), out DateTime startTime);
@@ -695,8 +674,7 @@ namespace mjcheck4
                             DateTime? startTime = GetTimeBeforeLast();
                             if (!startTime.HasValue)
                             {
-                                Mjcheck4DBException ex = new Mjcheck4DBException($"retrieve_timeテーブルのtime_before_lastがnullです。");
-                                return (101, ex.Message, "FN_015", new List<string>());
+                                return (101, "retrieve_timeテーブルのtime_before_lastがnullです。", "FN_015", new List<string>());
                             }
 
                             List<string> vulinfoIdsNew = new List<string>();
@@ -924,8 +902,6 @@ namespace mjcheck4
         /// </summary>
         public List<string> GetCpesBelongsToVulGroup(string groupName)
         {
-            List<string> list = new List<string>();
-            DataTable table = new DataTable();
             (int returnValue, string exceptionMessage, DataTable pro) = mainForm.getClassData().getProduct(groupName);
             if (returnValue != 0)
             {
@@ -1054,31 +1030,31 @@ namespace mjcheck4
                 ex.Data.Add("returnCode", 101);
                 throw ex;
             }
-            int num = Convert.ToInt32(row["proxy_enabled"]);
-            object obj = row["address"];
-            object obj2 = row["port"];
-            int num2 = Convert.ToInt32(row["auth_enabled"]);
-            object obj3 = row["user"];
-            object obj4 = row["password"];
+            int proxyEnabled = Convert.ToInt32(row["proxy_enabled"]);
+            object address = row["address"];
+            object port = row["port"];
+            int authEnabled = Convert.ToInt32(row["auth_enabled"]);
+            object user = row["user"];
+            object password = row["password"];
             // With proxy_enabled = 0, UseProxy stays true with no explicit Proxy, so
             // HttpClientHandler falls back to the system default proxy.
             handler.UseProxy = true;
-            if (num == 0)
+            if (proxyEnabled == 0)
             {
                 return handler;
             }
-            string text = obj.ToString();
+            string proxyAddress = address.ToString();
             // The port is appended only when the column holds a value. For example, an address of
             // proxy.local with port 8080 becomes proxy.local:8080.
             if (!(row["port"] == System.DBNull.Value) & (row["port"] != null))
             {
-                text = text + ":" + obj2.ToString();
+                proxyAddress = proxyAddress + ":" + port.ToString();
             }
-            handler.Proxy = new System.Net.WebProxy(text);
+            handler.Proxy = new System.Net.WebProxy(proxyAddress);
             // Credentials are set only when auth_enabled is exactly 1.
-            if (num2 == 1)
+            if (authEnabled == 1)
             {
-                handler.Proxy.Credentials = new System.Net.NetworkCredential(obj3.ToString(), obj4.ToString());
+                handler.Proxy.Credentials = new System.Net.NetworkCredential(user.ToString(), password.ToString());
             }
             return handler;
         }
@@ -1110,27 +1086,24 @@ namespace mjcheck4
         /// </summary>
         public void SetRetrievedTime(DateTime lastTime)
         {
-            DataTable dataTable = GetDataTable("retrieved_time", false);
-            DataRow dataRow = dataTable.Select()[0];
-            _ = dataRow["last_time"];
-            if (dataRow["last_time"] == System.DBNull.Value)
+            DataTable retrieved_time = GetDataTable("retrieved_time", false);
+            DataRow row = retrieved_time.Select()[0];
+            if (row["last_time"] == System.DBNull.Value)
             {
-                dataRow["time_before_last"] = null;
-                dataRow["last_time"] = lastTime;
+                row["time_before_last"] = null;
+                row["last_time"] = lastTime;
             }
             else
             {
-                DateTime.TryParse(dataRow["last_time"].ToString(), out var result);
-                dataRow["time_before_last"] = result;
-                dataRow["last_time"] = lastTime;
+                DateTime.TryParse(row["last_time"].ToString(), out var result);
+                row["time_before_last"] = result;
+                row["last_time"] = lastTime;
             }
-            dataTable.AcceptChanges();
-            var data = mainForm.getClassData().setRetrievedTimeDB(dataTable);
-            int num = data.returnValue;
-            string exceptionMessage = data.exceptionMessage;
-            if (num != 0)
+            retrieved_time.AcceptChanges();
+            var timeResult = mainForm.getClassData().setRetrievedTimeDB(retrieved_time);
+            if (timeResult.returnValue != 0)
             {
-                throw new Mjcheck4DBException(exceptionMessage)
+                throw new Mjcheck4DBException(timeResult.exceptionMessage)
                 {
                     Data =
           {
@@ -1176,7 +1149,7 @@ namespace mjcheck4
         /// <summary>
         /// Empty text is returned as null, the same as a missing node.
         /// </summary>
-        public static string GetInnerText(string xml, XmlNode node, dynamic nsmgr)
+        public static string GetInnerText(string xml, XmlNode node, XmlNamespaceManager nsmgr)
         {
             string innerText = node.SelectSingleNode(xml, nsmgr)?.InnerText;
             if (innerText == null)
@@ -1194,7 +1167,7 @@ namespace mjcheck4
         /// With a null path, the attribute is read from node itself. Missing and empty attributes
         /// both return null.
         /// </summary>
-        public static string GetAttributeXML(string xml, XmlNode node, dynamic nsmgr, string attribute)
+        public static string GetAttributeXML(string xml, XmlNode node, XmlNamespaceManager nsmgr, string attribute)
         {
             if (xml != null)
             {
@@ -1204,16 +1177,16 @@ namespace mjcheck4
             {
                 return null;
             }
-            string attribute2 = ((XmlElement)node).GetAttribute(attribute);
-            if (attribute2 == null)
+            string value = ((XmlElement)node).GetAttribute(attribute);
+            if (value == null)
             {
                 return null;
             }
-            if (attribute2.Length == 0)
+            if (value.Length == 0)
             {
                 return null;
             }
-            return attribute2;
+            return value;
         }
 
         /// <summary>
@@ -1222,10 +1195,10 @@ namespace mjcheck4
         /// </summary>
         public static DataTable CheckDatetimeRange(DataTable dt, DateTime startDatetime, DateTime endDatetime)
         {
-            DataRow[] array = dt.Select($"#{startDatetime}# <= CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endDatetime}#");
-            if (array.Length != 0)
+            DataRow[] rows = dt.Select($"#{startDatetime}# <= CONVERT(datetime_last_updated, 'System.DateTime') and CONVERT(datetime_last_updated, 'System.DateTime')<=#{endDatetime}#");
+            if (rows.Length != 0)
             {
-                dt = array.CopyToDataTable().Copy();
+                dt = rows.CopyToDataTable().Copy();
             }
             return dt;
         }

@@ -91,10 +91,10 @@ namespace mjcheck4
             // Errors in the schema itself are sent to XsdValidationEventCallback. Those errors
             // also clear xmlValidatResult.
             var mySchemaEventHandler = new ValidationEventHandler(XsdValidationEventCallback);
-            var mySchemaEvent = XmlSchema.Read(mySchemaStream, mySchemaEventHandler);
+            var mySchema = XmlSchema.Read(mySchemaStream, mySchemaEventHandler);
 
             var myXmlSchemaSet = new XmlSchemaSet();
-            var myXmlSchemaEvent = myXmlSchemaSet.Add(mySchemaEvent);
+            myXmlSchemaSet.Add(mySchema);
 
             var myXmlDocument = new XmlDocument();
             // With no resolver, loading does not fetch external DTDs or entities that the file
@@ -176,9 +176,7 @@ namespace mjcheck4
             try
             {
                 Regex check = new Regex("cpe:2.3:");
-
-                Regex parcentAlph = new Regex("%2F");
-                IXmlLineInfo gomi = null;
+                IXmlLineInfo lineInfo = null;
                 List<string> cpeErrLine = new List<string>();
 
                 // XmlException from this load is caught at the end of the method. Rows added
@@ -372,7 +370,7 @@ namespace mjcheck4
                 {
                     // The line number is available because the file was loaded with
                     // LoadOptions.SetLineInfo. It is what the error message reports.
-                    gomi = (IXmlLineInfo)childItem;
+                    lineInfo = childItem;
 
 
                     if (childItem.Name.ToString().Equals("Link"))
@@ -402,7 +400,7 @@ namespace mjcheck4
                         {
                             // A Link whose href has neither prefix is reported by line and
                             // skipped. Processing continues with the next child.
-                            cpeErrLine.Add(gomi.LineNumber.ToString());
+                            cpeErrLine.Add(lineInfo.LineNumber.ToString());
                             continue;
                         }
 
@@ -456,7 +454,7 @@ namespace mjcheck4
                                     {
                                         // A Link with too few fields is reported, but the steps
                                         // below still run on hrefStr.
-                                        cpeErrLine.Add(gomi.LineNumber.ToString());
+                                        cpeErrLine.Add(lineInfo.LineNumber.ToString());
                                     }
                                 }
                                 else
@@ -476,7 +474,7 @@ namespace mjcheck4
                                     }
                                     else
                                     {
-                                        cpeErrLine.Add(gomi.LineNumber.ToString());
+                                        cpeErrLine.Add(lineInfo.LineNumber.ToString());
                                     }
                                 }
 
@@ -493,7 +491,7 @@ namespace mjcheck4
                                     // instead of being added.
                                     if (cpeColonList[2].Equals(string.Empty) || cpeColonList[3].Equals(string.Empty) || cpeColonList[2].Equals("*") || cpeColonList[3].Equals("*"))
                                     { 
-                                        cpeErrLine.Add(gomi.LineNumber.ToString());
+                                        cpeErrLine.Add(lineInfo.LineNumber.ToString());
                                     }
                                     else
                                     {
@@ -511,12 +509,12 @@ namespace mjcheck4
                             }
                             else
                             {
-                                cpeErrLine.Add(gomi.LineNumber.ToString());
+                                cpeErrLine.Add(lineInfo.LineNumber.ToString());
                             }
                         }
                         else
                         {
-                            cpeErrLine.Add(gomi.LineNumber.ToString());
+                            cpeErrLine.Add(lineInfo.LineNumber.ToString());
                         }
                     }
                 }

@@ -159,7 +159,7 @@ namespace mjcheck4
                 case ("New"):
                     mainForm.getFormAddMenu().Hide();
                     string newID = Guid.NewGuid().ToString();
-                    mainForm.getFormAddVulMain().UUID = newID.ToString();
+                    mainForm.getFormAddVulMain().UUID = newID;
                     mainForm.getFormAddVulMain().groupSet(richTextBoxGroupName.Text);
                     mainForm.getFormAddVulMain().labelGroupName.Text = richTextBoxGroupName.Text;
                     mainForm.getFormAddVulMain().Show();

@@ -37,7 +37,6 @@ namespace mjcheck4
             if (retrieve.StatusCode != (int)HttpStatusCode.OK) return;
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(retrieve.ResponseText);
-            doc.DocumentElement.SelectNodes("versioninfo");
             XmlNode root = doc.DocumentElement;
             XmlNode productNode = root.SelectSingleNode(".//product");
             string versionInfoType = "";

@@ -245,7 +245,7 @@ namespace mjcheck4
 
             List<String> fileNames = new List<string>();
             /*ファイル格納パス　data_feed*/
-            string dataFeedFolderPath = Directory.GetCurrentDirectory() + @"\data_feed"; ;
+            string dataFeedFolderPath = Directory.GetCurrentDirectory() + @"\data_feed";
             if (!Directory.Exists(dataFeedFolderPath)) { return null; }
 
             DirectoryInfo dataFeedFolder = new DirectoryInfo(dataFeedFolderPath);
@@ -438,7 +438,7 @@ namespace mjcheck4
 
             // This is a snapshot of the IDs present before this call. IDs added during the loop
             // are not in it, so duplicates within the same document are not caught.
-            List<string> list = vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
+            List<string> existingIds = vul.AsEnumerable().Select(r => r["vulinfo_id"].ToString()).ToList();
 
             foreach (XmlNode node in detailXmlList)
             {
@@ -446,7 +446,7 @@ namespace mjcheck4
                 string vulinfo_id = node.SelectSingleNode(".//ns0:VulinfoID", nsmgr).InnerText;
                 // Rows already in the table are skipped, which is what lets the API and feed
                 // passes overlap without double entries.
-                if (vulinfo_id == null | list.Contains(vulinfo_id)) continue;
+                if (vulinfo_id == null | existingIds.Contains(vulinfo_id)) continue;
                 row["vulinfo_id"] = vulinfo_id;
                 // The second dash-separated part of the ID becomes a path segment of the detail
                 // link. An ID without a dash throws here.
@@ -560,8 +560,7 @@ namespace mjcheck4
                         }
                         else
                         {
-                            List<string> list1 = new List<string>() { affectedInfo };
-                            affectedInfoDict.Add(vendorName, list1);
+                            affectedInfoDict.Add(vendorName, new List<string>() { affectedInfo });
                         }
                     }
                     if (affectedInfoDict.Count != 0)
@@ -658,9 +657,7 @@ namespace mjcheck4
                             }
                             else
                             {
-                                List<string> list1 = new List<string>();
-                                list1.Add(vendor);
-                                vendorInfoDict.Add(relatedName, list1);
+                                vendorInfoDict.Add(relatedName, new List<string>() { vendor });
                             }
                         }
                     }
@@ -833,7 +830,7 @@ namespace mjcheck4
             return @"https://jvndb.jvn.jp/myjvn?method=getVulnOverviewList&feed=hnd" + string.Format
                 (@"&datePublishedStartY={0}&datePublishedStartM={1}&datePublishedStartD={2}", startYear, startMonth, startDay) + string.Format
                 (@"&datePublishedEndY={0}&datePublishedEndM={1}&datePublishedEndD={2}", endYear, endMonth, endDay)
-                + @"&rangeDatePublic=n&rangeDatePublished=n&rangeDateFirstPublished=n" + @"&cpeName=" + cpeQuery + @"&maxCountItem=50";
+                + @"&rangeDatePublic=n&rangeDatePublished=n&rangeDateFirstPublished=n" + @"&cpeName=" + cpeQuery + @"&maxCountItem=" + _overviewResultsPerPage;
         }
 
         private string MakeDataFeedFileDownloadUrl(int year)
@@ -876,7 +873,7 @@ namespace mjcheck4
                 (@"&datePublishedStartY={0}&datePublishedStartM=1&datePublishedStartD=1", startYear) + string.Format
                 (@"&datePublishedEndY={0}&datePublishedEndM={1}&datePublishedEndD={2}", endYear, endMonth, endDay) + string.Format
                 (@"&datePublicEndY={0}&datePublicEndM=12&datePublicEndD=31", prevYear)
-                + @"&rangeDatePublic=n&rangeDatePublished=n&rangeDateFirstPublished=n" + @"&cpeName=" + cpeQuery + @"&maxCountItem=50";
+                + @"&rangeDatePublic=n&rangeDatePublished=n&rangeDateFirstPublished=n" + @"&cpeName=" + cpeQuery + @"&maxCountItem=" + _overviewResultsPerPage;
         }
     }
 }
